@@ -123,7 +123,7 @@ namespace irvoip
                     Visibility = Visibility.Visible;
                 }else
                 {
-                    RunConnectProcedure();
+                    Window_Loaded(this, null);
                 }
 
                 
@@ -632,6 +632,7 @@ namespace irvoip
 
         private void PART_CLOSE_Click(object sender, RoutedEventArgs e)
         {
+            b_close_Click(sender, e);
         }
 
         private void PART_MINIMIZE_Click(object sender, RoutedEventArgs e)
