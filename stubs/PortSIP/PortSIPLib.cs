@@ -8,6 +8,7 @@ namespace PortSIP
 {
     public class PortSIPLib
     {
+        private static readonly string[] _networkCards = { "127.0.0.1" };
         private static readonly string[] _playoutDevices = { "Altoparlante 1", "Altoparlante 2" };
         private static readonly string[] _recordingDevices = { "Microfono 1", "Microfono 2" };
 
@@ -65,7 +66,7 @@ namespace PortSIP
 
         public int getLocalIpAddress(int index, StringBuilder ip, int size)
         {
-            return writeName(new[] { "127.0.0.1" }, index, ip);
+            return writeName(_networkCards, index, ip);
         }
 
         public int getNumOfPlayoutDevices()
