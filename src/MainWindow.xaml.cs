@@ -68,11 +68,14 @@ namespace irvoip
 
             System.Management.ObjectQuery objectQuery = new System.Management.ObjectQuery("SELECT * FROM Win32_SoundDevice");
 
-            System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(objectScope, objectQuery);
-
-            foreach (System.Management.ManagementObject service in searcher.Get())
+            using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(objectScope, objectQuery))
+            using (System.Management.ManagementObjectCollection results = searcher.Get())
             {
-                num++;
+                foreach (System.Management.ManagementObject service in results)
+                {
+                    num++;
+                    service.Dispose();
+                }
             }
 
 
@@ -747,7 +750,7 @@ namespace irvoip
         {
 
 
-            TTolaCall = DateTime.Now - TStartCall;
+            TTolaCall = TStartCall == DateTime.MinValue ? TimeSpan.Zero : DateTime.Now - TStartCall;
             scrivi_statistiche("Durata Chiamata", TTolaCall.TotalSeconds.ToString());
             if (!_SIPInited)
                 return;
@@ -829,7 +832,6 @@ namespace irvoip
                         int ret = _sdkLib.unHold(_CallSessions[i].getSessionId());
                         if (ret != 0)
                         {
-                            _CallSessions[i].setHoldState(false);
                             string logMsg = "Line " + i.ToString();
                             logMsg += ": Un-Hold failure.";
                             UtilityVarie.log(logMsg, "log");
