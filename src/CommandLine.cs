@@ -14,7 +14,7 @@ namespace irvoip
             public int Port = 0;
             public string UserName = "";
             public string Remote_UserName = "";
-            public string Rempote_IP = "";
+            public string Remote_IP = "";
             public int Remote_PORT = 0;
             public string GID = "";
             public string Configfilename = "";
@@ -66,7 +66,7 @@ namespace irvoip
                         Parameters.Remote_UserName = value;
                         break;
                     case "-remote_ip":
-                        Parameters.Rempote_IP = value;
+                        Parameters.Remote_IP = value;
                         break;
                     case "-remote_port":
                         if (!int.TryParse(value, out Parameters.Remote_PORT))
@@ -93,7 +93,7 @@ namespace irvoip
                 return false;
 
             if (Parameters.Command == "SEND")
-                return Parameters.Remote_UserName != "" && Parameters.Rempote_IP != "" && Parameters.Remote_PORT != 0;
+                return Parameters.Remote_UserName != "" && Parameters.Remote_IP != "" && Parameters.Remote_PORT != 0;
 
             return Parameters.Command == "RECEIVE";
         }

@@ -52,7 +52,7 @@ namespace irvoip
         private IniFile _ini_conf = null;
         private IniFile _ini_stat = null;
 
-        private TimeSpan TTolaCall;
+        private TimeSpan TTotalCall;
         private DateTime TStartCall;
 
         private Int32 _nProcessID = 0;
@@ -505,7 +505,7 @@ namespace irvoip
             _sdkLib.setAudioDeviceId(ComboBoxMicrophones.SelectedIndex, ComboBoxSpeakers.SelectedIndex);
 
 
-            string callee = "sip:" + CommandLine.Parameters.Remote_UserName + "@" + CommandLine.Parameters.Rempote_IP + ":" + CommandLine.Parameters.Remote_PORT;
+            string callee = "sip:" + CommandLine.Parameters.Remote_UserName + "@" + CommandLine.Parameters.Remote_IP + ":" + CommandLine.Parameters.Remote_PORT;
 
             bool bSendSDP = true;
             bool videoCall = false;
@@ -750,8 +750,8 @@ namespace irvoip
         {
 
 
-            TTolaCall = TStartCall == DateTime.MinValue ? TimeSpan.Zero : DateTime.Now - TStartCall;
-            scrivi_statistiche("Durata Chiamata", TTolaCall.TotalSeconds.ToString());
+            TTotalCall = TStartCall == DateTime.MinValue ? TimeSpan.Zero : DateTime.Now - TStartCall;
+            scrivi_statistiche("Durata Chiamata", TTotalCall.TotalSeconds.ToString());
             if (!_SIPInited)
                 return;
 
@@ -1130,7 +1130,7 @@ namespace irvoip
             UtilityVarie.log(logMsg, "log");
 
 
-            _CallSessions[found].setEarlyMeida(existsEarlyMedia);
+            _CallSessions[found].setEarlyMedia(existsEarlyMedia);
 
             return 0;
         }
@@ -1149,7 +1149,7 @@ namespace irvoip
                 return 0;
             }
 
-            if (!_CallSessions[found].hasEarlyMeida())
+            if (!_CallSessions[found].hasEarlyMedia())
             {
 
             }

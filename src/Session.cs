@@ -64,12 +64,12 @@ namespace irvoip
             _holdState = state;
         }
 
-        public bool hasEarlyMeida()
+        public bool hasEarlyMedia()
         {
             return _earlyMedia;
         }
 
-        public void setEarlyMeida(bool earlyMedia)
+        public void setEarlyMedia(bool earlyMedia)
         {
             _earlyMedia = earlyMedia;
         }

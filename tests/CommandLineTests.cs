@@ -17,7 +17,7 @@ namespace irvoip.Tests
             Assert.Equal(5070, p.Port);
             Assert.Equal("mario", p.UserName);
             Assert.Equal("luigi", p.Remote_UserName);
-            Assert.Equal("127.0.0.1", p.Rempote_IP);
+            Assert.Equal("127.0.0.1", p.Remote_IP);
             Assert.Equal(5080, p.Remote_PORT);
             Assert.Equal("G1", p.GID);
             Assert.Equal("conf.ini", p.Configfilename);
@@ -33,7 +33,7 @@ namespace irvoip.Tests
             CommandLine.CommandLineParameters p = CommandLine.Parameters;
             Assert.Equal("RECEIVE", p.Command);
             Assert.Equal("sala", p.UserName);
-            Assert.Equal("", p.Rempote_IP);
+            Assert.Equal("", p.Remote_IP);
             Assert.Equal("", p.GID);
             Assert.Equal("", p.Configfilename);
             Assert.Equal("", p.Logfolder);
