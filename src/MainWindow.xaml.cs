@@ -33,7 +33,7 @@ namespace irvoip
         // Class Member
         private PortSIPLib _sdkLib;
 
-        private int _CurrentlyLine = 1;
+        private int _CurrentlyLine = LINE_BASE;
         private Session[] _CallSessions = new Session[MAX_LINES];
         private bool first_caller = true;
 
@@ -624,7 +624,7 @@ namespace irvoip
                 _CallSessions[i].reset();
             }
             _SIPInited = false;
-            _CurrentlyLine = 1;
+            _CurrentlyLine = LINE_BASE;
             RunConnectProcedure();
         }
 
@@ -715,7 +715,7 @@ namespace irvoip
             {
                 // first we want to hold all sessions
 
-                for (int i = 1; i< MAX_LINES; i++)
+                for (int i = LINE_BASE; i < MAX_LINES; i++)
                 {
                     if (_CallSessions[i].getSessionState() && !_CallSessions[i].getHoldState())
                     {
@@ -728,7 +728,7 @@ namespace irvoip
                 
                 _sdkLib.destroyConference();
 
-                for (int i = 1; i < MAX_LINES; i++)
+                for (int i = LINE_BASE; i < MAX_LINES; i++)
                 {
                     if (_CallSessions[i].getSessionState())
                     {
@@ -755,7 +755,7 @@ namespace irvoip
             if (!_SIPInited)
                 return;
 
-            for (int i = 1; i < MAX_LINES; i++)
+            for (int i = LINE_BASE; i < MAX_LINES; i++)
             {
                 if (_CallSessions[i].getRecvCallState())
                 {
@@ -779,7 +779,7 @@ namespace irvoip
                 _SIPInited = false;
             }
             
-            _CurrentlyLine = 1;
+            _CurrentlyLine = LINE_BASE;
             this.ComboBoxSpeakers.Items.Clear();
             this.ComboBoxMicrophones.Items.Clear();
 
@@ -822,7 +822,7 @@ namespace irvoip
                 
 
             // find if exist established call
-            for (int i = 1; i < MAX_LINES; i++)
+            for (int i = LINE_BASE; i < MAX_LINES; i++)
             {
                 if (_CallSessions[i].getSessionState())
                 {
@@ -894,7 +894,7 @@ namespace irvoip
         private int findSession(int sessionId)
         {
             int found = -1;
-            for (int i = 1; i < MAX_LINES; i++)
+            for (int i = LINE_BASE; i < MAX_LINES; i++)
             {
                 if (_CallSessions[i].getSessionId() == sessionId)
                 {
@@ -960,7 +960,7 @@ namespace irvoip
             // assign the ID to the new current line.
 
             // Find one line to answer this call..
-            for (int i = 1; i < MAX_LINES; i++)
+            for (int i = LINE_BASE; i < MAX_LINES; i++)
             {
                 if (!_CallSessions[i].getSessionState() &&
                     !_CallSessions[i].getRecvCallState())
@@ -1002,7 +1002,7 @@ namespace irvoip
 
             //看是否有其他的连结存在
             bool hasCalls = false;
-            for (int i = 1; i < MAX_LINES; i++)
+            for (int i = LINE_BASE; i < MAX_LINES; i++)
             {
                 if (_CallSessions[i].getSessionState())
                 {
@@ -1247,7 +1247,7 @@ namespace irvoip
             if (_CallSessions[found].isReferCall())
             {
                 int originCallLine = -1;
-                for (int i = 1; i < MAX_LINES; i++)
+                for (int i = LINE_BASE; i < MAX_LINES; i++)
                 {
                     if (_CallSessions[i].getSessionId() == _CallSessions[found].getOriginCallSessionId())
                     {
@@ -1370,7 +1370,7 @@ namespace irvoip
 
 
             bool remove = false;
-            for (int i = 1; i < MAX_LINES; i++)
+            for (int i = LINE_BASE; i < MAX_LINES; i++)
             {
                 if (_CallSessions[i].getSessionState() || _CallSessions[i].getRecvCallState())
                 {
