@@ -276,11 +276,9 @@ namespace irvoip
             ComboBoxMicrophones.SelectedIndex = indexc;
 
             //Volumes////
-            int nvolume = _sdkLib.getSpeakerVolume();
-            sliderSpeaker.Value = nvolume;
+            sliderSpeaker.Value = _sdkLib.getSpeakerVolume();
 
-            nvolume = _sdkLib.getMicVolume();
-            sliderMicrophone.Value = nvolume;
+            sliderMicrophone.Value = _sdkLib.getMicVolume();
         }
 
         private void InitDefaultAudioCodecs()
@@ -732,8 +730,6 @@ namespace irvoip
                 {
                     if (_CallSessions[i].getSessionState())
                     {
-                        int session_id = _CallSessions[i].getSessionId();
-
                         _sdkLib.hangUp(_CallSessions[i].getSessionId());
                         _CallSessions[i].reset();
 
@@ -1011,7 +1007,6 @@ namespace irvoip
                 }
             }
 
-            bool bHold = false;
             bool bVideo = false;
 
             if (existsVideo)
@@ -1019,7 +1014,6 @@ namespace irvoip
 
             }
 
-            bool bAutomaticAnswer = true;
             // Auto answer
 
             _CallSessions[index].setRecvCallState(false);
@@ -1683,7 +1677,7 @@ namespace irvoip
                     toneStr = tone.ToString();
                     break;
             }
-            string recvedTone = "Received DTMF Tone: "; ;
+            string recvedTone = "Received DTMF Tone: ";
             recvedTone += toneStr;
             recvedTone += " on line ";
             recvedTone += found.ToString();
